@@ -127,7 +127,7 @@ namespace Stubs
 
         public void SendControlPacket(string strPacket, ushort nBuffer) => SendStringMessage(strPacket.Substring(0, nBuffer));
 
-        public void SendStreamPacket(string strPacket, ushort nBufferSize) => SendStringMessage(strPacket.Substring(0, nBufferSize));
+        public void SendStreamPacket(string strPacket, ushort nBufferSize) => SendControlPacket(strPacket, nBufferSize);
 
         public void SendClientID(short nClientID) => Send(0, _EEventType.ETYPE_CLIENTID, ((ushort)nClientID).ToString());
 

@@ -29,6 +29,8 @@ class Program
         consumer.SendStringMessage("hello producer");
         producer.SendControlPacket("CTRL:start;ignored", 10);
         producer.SendStreamPacket("STREAM:0102;ignored", 11);
+        consumer.SendControlPacket("ACK:ok;ignored", 6);
+        consumer.SendStreamPacket("STREAM:99;ignored", 9);
         producer.SendClientID(7);
         consumer.SendClientID(8);
         sending.Send_Float(_EEventType.ETYPE_SIGNAL, 2.5f);
@@ -36,6 +38,7 @@ class Program
         sending.Send_Float(_EEventType.ETYPE_THRESHOLD2, 4f);
         sending.Send_FloatArray(_EEventType.ETYPE_SIGNAL, new[] { 3f, 5f, 7f }, 2);
         sending.Send_String(_EEventType.ETYPE_STRING, "a string on connection 1");
+        receiving.Send_String(_EEventType.ETYPE_STRING, "a string back on connection 1");
         sending.SetScale(_EEventType.ETYPE_SCALEMIN, 2f);
         sending.SetScale(_EEventType.ETYPE_SCALEMAX, 6f);
         sending.Normalize(true);
@@ -43,6 +46,7 @@ class Program
         sending.Normalize(false);
         sending.Send_Float(_EEventType.ETYPE_SIGNAL, 5f);
         receiving.Send_Float(_EEventType.ETYPE_SIGNAL, -1f);
+        receiving.Send_FloatArray(_EEventType.ETYPE_THRESHOLD1, new[] { 0.5f, 1.5f }, 2);
         Thread.Sleep(500);
         consumer.ShutdownSockets();
         Thread.Sleep(500);
