@@ -15,10 +15,9 @@ using COM_ConnectionServerLib;
 
 namespace Stubs
 {
-    public class ConnectionServer : ICOMConnectionServer, IConnectionPointContainer
+    public class ConnectionServer : NativeConnectionPointContainer, ICOMConnectionServer
     {
         public const int Port = 5234;
-        readonly IntPtr connectionPoint = NativeConnectionPoint.Create();
         readonly Dictionary<ushort, Connection> connections = new Dictionary<ushort, Connection>();
         TcpListener listener;
         TcpClient link;
@@ -28,7 +27,7 @@ namespace Stubs
         public static void Register()
         {
             Guid clsid = typeof(COMConnectionServerClass).GUID;
-            Marshal.ThrowExceptionForHR(NativeConnectionPoint.CoRegisterClassObject(ref clsid, new ClassFactory(), 4, 1, out uint registration));
+            Marshal.ThrowExceptionForHR(CoRegisterClassObject(ref clsid, new ClassFactory(), 4, 1, out uint registration));
         }
 
         public bool InitializeSockets() => true;
@@ -59,7 +58,7 @@ namespace Stubs
             link = client;
             writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
             var reader = new StreamReader(client.GetStream());
-            Raise(sink => sink.OnConnect());
+            Raise<_ICOMConnectionServerEvents>(sink => sink.OnConnect());
             new Thread(() => Receive(reader)) { IsBackground = true }.Start();
         }
 
@@ -77,7 +76,7 @@ namespace Stubs
             catch (ObjectDisposedException) { }
             if (!closing)
             {
-                Raise(sink => sink.OnDisConnect());
+                Raise<_ICOMConnectionServerEvents>(sink => sink.OnDisConnect());
             }
         }
 
@@ -85,11 +84,11 @@ namespace Stubs
         {
             if (type == _EEventType.ETYPE_STRING)
             {
-                Raise(sink => sink.OnString(payload));
+                Raise<_ICOMConnectionServerEvents>(sink => sink.OnString(payload));
             }
             else if (type == _EEventType.ETYPE_CLIENTID)
             {
-                Raise(sink => sink.OnClientID(ushort.Parse(payload)));
+                Raise<_ICOMConnectionServerEvents>(sink => sink.OnClientID(ushort.Parse(payload)));
             }
             else
             {
@@ -101,8 +100,6 @@ namespace Stubs
                 connection?.Receive(type, payload);
             }
         }
-
-        void Raise(Action<_ICOMConnectionServerEvents> call) => NativeConnectionPoint.Raise(connectionPoint, call);
 
         internal void Send(ushort id, _EEventType type, string payload)
         {
@@ -140,15 +137,10 @@ namespace Stubs
             }
             return connection;
         }
-
-        public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP) => ppCP = NativeConnectionPoint.Get(connectionPoint);
-
-        public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum) => throw new NotImplementedException();
     }
 
-    public class Connection : COMConnection, IConnectionPointContainer
+    public class Connection : NativeConnectionPointContainer, COMConnection
     {
-        readonly IntPtr connectionPoint = NativeConnectionPoint.Create();
         readonly ConnectionServer server;
         readonly ushort id;
         float scaleMin, scaleMax = 1;
@@ -208,7 +200,7 @@ namespace Stubs
                 default: return;
             }
             float value = float.Parse(payload, CultureInfo.InvariantCulture);
-            NativeConnectionPoint.Raise<_ICOMConnectionEvents>(connectionPoint, sink => raise(sink, value));
+            Raise<_ICOMConnectionEvents>(sink => raise(sink, value));
         }
 
         _ICOMConnectionEvents_Event Provider => ComEvents.Of<_ICOMConnectionEvents_Event>(this);
@@ -222,10 +214,6 @@ namespace Stubs
         public event _ICOMConnectionEvents_OnScaleMinEventHandler OnScaleMin { add { Provider.OnScaleMin += value; } remove { Provider.OnScaleMin -= value; } }
 
         public event _ICOMConnectionEvents_OnScaleMaxEventHandler OnScaleMax { add { Provider.OnScaleMax += value; } remove { Provider.OnScaleMax -= value; } }
-
-        public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP) => ppCP = NativeConnectionPoint.Get(connectionPoint);
-
-        public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum) => throw new NotImplementedException();
     }
 
     [ComImport]
@@ -252,25 +240,26 @@ namespace Stubs
         }
     }
 
-    // The native connection points of the libole32.so stand-in: a fresh RCW for each FindConnectionPoint,
-    // as the providers release theirs, and the advised sinks, which come back as the project's sink helpers.
-    static class NativeConnectionPoint
+    // A container of one native connection point of the libole32.so stand-in: a fresh RCW for each
+    // FindConnectionPoint, as the providers release theirs, and the advised sinks, which come back as the
+    // project's sink helpers.
+    public abstract class NativeConnectionPointContainer : IConnectionPointContainer
     {
+        readonly IntPtr connectionPoint = StandInConnectionPoint_Create();
+
         [DllImport("ole32")]
         internal static extern int CoRegisterClassObject(ref Guid rclsid, [MarshalAs(UnmanagedType.IUnknown)] object pUnk, uint dwClsContext, uint flags, out uint lpdwRegister);
 
-        [DllImport("ole32", EntryPoint = "StandInConnectionPoint_Create")]
-        internal static extern IntPtr Create();
+        [DllImport("ole32")]
+        static extern IntPtr StandInConnectionPoint_Create();
 
-        [DllImport("ole32", EntryPoint = "StandInConnectionPoint_Sinks")]
-        static extern int Sinks(IntPtr connectionPoint, [Out] IntPtr[] sinks, int max);
+        [DllImport("ole32")]
+        static extern int StandInConnectionPoint_Sinks(IntPtr connectionPoint, [Out] IntPtr[] sinks, int max);
 
-        internal static IConnectionPoint Get(IntPtr connectionPoint) => (IConnectionPoint)Marshal.GetObjectForIUnknown(connectionPoint);
-
-        internal static void Raise<T>(IntPtr connectionPoint, Action<T> call)
+        protected void Raise<T>(Action<T> call)
         {
             var sinks = new IntPtr[64];
-            int count = Sinks(connectionPoint, sinks, sinks.Length);
+            int count = StandInConnectionPoint_Sinks(connectionPoint, sinks, sinks.Length);
             for (int i = 0; i < count; i++)
             {
                 var sink = (T)Marshal.GetObjectForIUnknown(sinks[i]);
@@ -278,5 +267,9 @@ namespace Stubs
                 call(sink);
             }
         }
+
+        public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP) => ppCP = (IConnectionPoint)Marshal.GetObjectForIUnknown(connectionPoint);
+
+        public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum) => throw new NotImplementedException();
     }
 }
