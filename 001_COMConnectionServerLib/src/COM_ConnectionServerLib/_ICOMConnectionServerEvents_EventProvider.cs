@@ -215,7 +215,7 @@ namespace COM_ConnectionServerLib
 
         public void Dispose()
         {
-            Finalize();
+            ReleaseConnectionPoint();
             GC.SuppressFinalize(this);
         }
     }

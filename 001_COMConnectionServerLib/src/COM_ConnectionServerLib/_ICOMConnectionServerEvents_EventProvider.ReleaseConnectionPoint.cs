@@ -4,7 +4,9 @@ namespace COM_ConnectionServerLib
 {
     internal sealed partial class _ICOMConnectionServerEvents_EventProvider
     {
-        public void Finalize()
+        // Dispose's release of the sinks and the connection point. It is no finalizer: under Mono a finalizer
+        // that calls the connection point aborts the runtime (its RCW may be released first).
+        private void ReleaseConnectionPoint()
         {
             lock (this)
             {
