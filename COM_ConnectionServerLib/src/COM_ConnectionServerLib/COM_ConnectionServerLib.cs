@@ -6,7 +6,7 @@ namespace COM_ConnectionServerLib
 
 
 
-        [Guid("ED85E0AA-EB1D-491C-B4E2-81F3E87DA06D"), ComImport, TypeLibType((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))]
+        [Guid("ED85E0AA-EB1D-491C-B4E2-81F3E87DA06D"), ComImport, TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
         public interface ICOMConnectionServer
         {
                 [MethodImpl(MethodImplOptions.InternalCall)]
