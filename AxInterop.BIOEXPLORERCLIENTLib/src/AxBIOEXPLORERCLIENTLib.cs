@@ -42,8 +42,7 @@ namespace AxBIOEXPLORERCLIENTLib
 			{
 				throw new AxHost.InvalidActiveXStateException("Initialize", AxHost.ActiveXInvokeKind.MethodInvoke);
 			}
-			int ret = this.ocx.Initialize();
-			return ret;
+			return this.ocx.Initialize();
 		}
 
 
@@ -53,8 +52,7 @@ namespace AxBIOEXPLORERCLIENTLib
 			{
 				throw new AxHost.InvalidActiveXStateException("Shutdown", AxHost.ActiveXInvokeKind.MethodInvoke);
 			}
-			int ret = this.ocx.Shutdown();
-			return ret;
+			return this.ocx.Shutdown();
 		}
 
 
@@ -64,8 +62,7 @@ namespace AxBIOEXPLORERCLIENTLib
 			{
 				throw new AxHost.InvalidActiveXStateException("Connect", AxHost.ActiveXInvokeKind.MethodInvoke);
 			}
-			int ret = this.ocx.Connect(serverName);
-			return ret;
+			return this.ocx.Connect(serverName);
 		}
 
 
@@ -75,8 +72,7 @@ namespace AxBIOEXPLORERCLIENTLib
 			{
 				throw new AxHost.InvalidActiveXStateException("Disconnect", AxHost.ActiveXInvokeKind.MethodInvoke);
 			}
-			int ret = this.ocx.Disconnect();
-			return ret;
+			return this.ocx.Disconnect();
 		}
 
 
@@ -86,8 +82,7 @@ namespace AxBIOEXPLORERCLIENTLib
 			{
 				throw new AxHost.InvalidActiveXStateException("SetAutoConnect", AxHost.ActiveXInvokeKind.MethodInvoke);
 			}
-			int ret = this.ocx.SetAutoConnect(fAutoConnect);
-			return ret;
+			return this.ocx.SetAutoConnect(fAutoConnect);
 		}
 
 
@@ -97,8 +92,7 @@ namespace AxBIOEXPLORERCLIENTLib
 			{
 				throw new AxHost.InvalidActiveXStateException("IsConnected", AxHost.ActiveXInvokeKind.MethodInvoke);
 			}
-			int ret = this.ocx.IsConnected();
-			return ret;
+			return this.ocx.IsConnected();
 		}
 
 
