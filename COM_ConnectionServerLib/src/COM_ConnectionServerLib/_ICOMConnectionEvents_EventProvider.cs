@@ -18,10 +18,8 @@ namespace COM_ConnectionServerLib
 
         private void Init()
         {
-            IConnectionPoint connectionPoint = null;
             Guid eventsInterfaceId = new Guid("BD03C534-ED82-4C18-B6A8-336734F441DF");
-            m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out connectionPoint);
-            m_ConnectionPoint = connectionPoint;
+            m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out m_ConnectionPoint);
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -36,9 +34,7 @@ namespace COM_ConnectionServerLib
                         Init();
                     }
                     _ICOMConnectionEvents_SinkHelper sinkHelper = new _ICOMConnectionEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(sinkHelper, out cookie);
-                    sinkHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                     sinkHelper.m_OnSignalDelegate = value;
                     m_aEventSinkHelpers.Add(sinkHelper);
                 }
@@ -83,9 +79,7 @@ namespace COM_ConnectionServerLib
                         Init();
                     }
                     _ICOMConnectionEvents_SinkHelper sinkHelper = new _ICOMConnectionEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(sinkHelper, out cookie);
-                    sinkHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                     sinkHelper.m_OnThreshold1Delegate = value;
                     m_aEventSinkHelpers.Add(sinkHelper);
                 }
@@ -130,9 +124,7 @@ namespace COM_ConnectionServerLib
                         Init();
                     }
                     _ICOMConnectionEvents_SinkHelper sinkHelper = new _ICOMConnectionEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(sinkHelper, out cookie);
-                    sinkHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                     sinkHelper.m_OnThreshold2Delegate = value;
                     m_aEventSinkHelpers.Add(sinkHelper);
                 }
@@ -177,9 +169,7 @@ namespace COM_ConnectionServerLib
                         Init();
                     }
                     _ICOMConnectionEvents_SinkHelper sinkHelper = new _ICOMConnectionEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(sinkHelper, out cookie);
-                    sinkHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                     sinkHelper.m_OnScaleMinDelegate = value;
                     m_aEventSinkHelpers.Add(sinkHelper);
                 }
@@ -224,9 +214,7 @@ namespace COM_ConnectionServerLib
                         Init();
                     }
                     _ICOMConnectionEvents_SinkHelper sinkHelper = new _ICOMConnectionEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(sinkHelper, out cookie);
-                    sinkHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                     sinkHelper.m_OnScaleMaxDelegate = value;
                     m_aEventSinkHelpers.Add(sinkHelper);
                 }

@@ -18,10 +18,8 @@ namespace COM_ConnectionServerLib
 
         private void Init()
         {
-            IConnectionPoint connectionPoint = null;
             Guid eventsInterfaceId = new Guid("BDCFBF6B-D4BF-4972-A2D8-76E8FEB2A9CD");
-            m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out connectionPoint);
-            m_ConnectionPoint = connectionPoint;
+            m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out m_ConnectionPoint);
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -36,9 +34,7 @@ namespace COM_ConnectionServerLib
                         Init();
                     }
                     _ICOMConnectionServerEvents_SinkHelper sinkHelper = new _ICOMConnectionServerEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(sinkHelper, out cookie);
-                    sinkHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                     sinkHelper.m_OnConnectDelegate = value;
                     m_aEventSinkHelpers.Add(sinkHelper);
                 }
@@ -83,9 +79,7 @@ namespace COM_ConnectionServerLib
                         Init();
                     }
                     _ICOMConnectionServerEvents_SinkHelper sinkHelper = new _ICOMConnectionServerEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(sinkHelper, out cookie);
-                    sinkHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                     sinkHelper.m_OnDisConnectDelegate = value;
                     m_aEventSinkHelpers.Add(sinkHelper);
                 }
@@ -130,9 +124,7 @@ namespace COM_ConnectionServerLib
                         Init();
                     }
                     _ICOMConnectionServerEvents_SinkHelper sinkHelper = new _ICOMConnectionServerEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(sinkHelper, out cookie);
-                    sinkHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                     sinkHelper.m_OnStringDelegate = value;
                     m_aEventSinkHelpers.Add(sinkHelper);
                 }
@@ -177,9 +169,7 @@ namespace COM_ConnectionServerLib
                         Init();
                     }
                     _ICOMConnectionServerEvents_SinkHelper sinkHelper = new _ICOMConnectionServerEvents_SinkHelper();
-                    int cookie = 0;
-                    m_ConnectionPoint.Advise(sinkHelper, out cookie);
-                    sinkHelper.m_dwCookie = cookie;
+                    m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                     sinkHelper.m_OnClientIDDelegate = value;
                     m_aEventSinkHelpers.Add(sinkHelper);
                 }
