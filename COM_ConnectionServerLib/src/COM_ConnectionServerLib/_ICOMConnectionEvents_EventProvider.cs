@@ -18,7 +18,7 @@ namespace COM_ConnectionServerLib
 
         private void Init()
         {
-            Guid eventsInterfaceId = new Guid("BD03C534-ED82-4C18-B6A8-336734F441DF");
+            Guid eventsInterfaceId = typeof(_ICOMConnectionEvents).GUID;
             m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out m_ConnectionPoint);
             m_aEventSinkHelpers = new ArrayList();
         }

@@ -18,7 +18,7 @@ namespace COM_ConnectionServerLib
 
         private void Init()
         {
-            Guid eventsInterfaceId = new Guid("BDCFBF6B-D4BF-4972-A2D8-76E8FEB2A9CD");
+            Guid eventsInterfaceId = typeof(_ICOMConnectionServerEvents).GUID;
             m_ConnectionPointContainer.FindConnectionPoint(ref eventsInterfaceId, out m_ConnectionPoint);
             m_aEventSinkHelpers = new ArrayList();
         }
